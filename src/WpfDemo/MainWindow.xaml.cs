@@ -1,4 +1,4 @@
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -143,8 +143,9 @@ namespace WpfDemo
                     //previous page:
                     this.CurrentPageIndex--;
                     // On the first page this reloads page 0 and starts again at its first panel.
+                    bool hasPreviousPage = CurrentPageIndex >= 0;
                     if (CurrentPageIndex < 0) CurrentPageIndex = 0;
-                    DisplayNextPage(false);
+                    DisplayNextPage(hasPreviousPage);
                 }
                 else
                     DisplayPanel(Rects[CurrentPanelIndex], this.IsSmallScreen);
@@ -350,6 +351,7 @@ namespace WpfDemo
             //open comic in background, because it can take some time:
             if (ComicPages == null) ComicPages = new List<string>();
             ComicPages.Clear();
+            createdForPages = new List<int>();
             this.CurrentPageIndex = 0;
             this.CurrentPanelIndex = 0;
 
@@ -578,7 +580,7 @@ namespace WpfDemo
             if (e.ChangedButton != MouseButton.Left) return;
 
             double x = e.GetPosition(this).X;
-            double width = this.Width;
+            double width = this.ActualWidth;
 
             double percentX = (x * 100.0) / width;
             if(percentX < 33.0)
