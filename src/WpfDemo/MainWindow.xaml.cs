@@ -350,6 +350,8 @@ namespace WpfDemo
 
             //open comic in background, because it can take some time:
             if (ComicPages == null) ComicPages = new List<string>();
+            // No navigation until the new pages are listed; the loader is made again below.
+            imgLoader = null;
             ComicPages.Clear();
             createdForPages = new List<int>();
             this.CurrentPageIndex = 0;

@@ -23,7 +23,7 @@ namespace WpfDemo
 
         /// <summary>
         /// Lists the .cpd files in the comic's folder that parse as panel definitions. Files that
-        /// fail to read or parse are silently left out.
+        /// fail to read or parse, or that are empty or a JSON null, are silently left out.
         /// </summary>
         private void getCpds(string filename)
         {
@@ -40,7 +40,7 @@ namespace WpfDemo
                 try
                 {
                     string txt = System.IO.File.ReadAllText(file, System.Text.Encoding.UTF8);
-                    Newtonsoft.Json.JsonConvert.DeserializeObject<Serializing.CPDFileFormat>(txt);
+                    if (Newtonsoft.Json.JsonConvert.DeserializeObject<Serializing.CPDFileFormat>(txt) == null) continue;
                     // Only the bare name is stored. Callers rebuild the path with ".cpd" in the
                     // comic's folder.
                     cpdSelect.Items.Add(System.IO.Path.GetFileNameWithoutExtension(file));
