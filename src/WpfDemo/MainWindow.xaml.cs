@@ -87,7 +87,7 @@ namespace WpfDemo
         {
             System.Windows.Media.ImageSource imgSource;
             if(useOptimalImageSize)
-                imgSource = imgLoader.GetBitmapWithOptimalScale(hello.ActualWidth, hello.ActualHeight, 1.0);
+                imgSource = imgLoader.GetBitmapWithOptimalScale(canvas.ActualWidth, canvas.ActualHeight, 1.0);
             else
                 imgSource = imgLoader.GetOriginalBitmap();
 
@@ -183,7 +183,7 @@ namespace WpfDemo
         private void DisplayPanel(System.Windows.Rect currentPanel, bool isSmallScreen)
         {
             double ratioX, absWidth, absHeight;
-            imgLoader.GetPanelScale(img.Source, isSmallScreen, hello.ActualWidth, hello.ActualHeight, currentPanel, out ratioX, out absWidth, out absHeight);
+            imgLoader.GetPanelScale(img.Source, isSmallScreen, canvas.ActualWidth, canvas.ActualHeight, currentPanel, out ratioX, out absWidth, out absHeight);
             double finalWidth = img.Source.Width * ratioX;
             double finalHeight = img.Source.Height * ratioX;
 
@@ -194,7 +194,7 @@ namespace WpfDemo
             double panelWidth, panelHeight;
             // The two out values are what CreatePanelBalloons adds to each balloon position as its
             // offset.
-            AnimationUtils.AnimatePanel(out panelWidth, out panelHeight, img, hello, overlay, ratioX, absWidth, absHeight, panelLeft, panelTop);
+            AnimationUtils.AnimatePanel(out panelWidth, out panelHeight, img, canvas, overlay, ratioX, absWidth, absHeight, panelLeft, panelTop);
             CreatePanelBalloons(absWidth, absHeight, panelWidth, panelHeight);
         }
 
@@ -240,7 +240,7 @@ namespace WpfDemo
                     // DisplayNextBalloon matches this tag exactly, while deletion and
                     // hasActiveBalloons only check the "dyn-balloon" prefix.
                     balloonShape.Tag = "dyn-balloon|" + balloon.Priority.ToString();
-                    hello.Children.Add(balloonShape);
+                    canvas.Children.Add(balloonShape);
                 }
             }
 
@@ -254,7 +254,7 @@ namespace WpfDemo
         {
             //remove all dynamically created balloons:
             List<FrameworkElement> el = new List<FrameworkElement>();
-            foreach (FrameworkElement c in hello.Children)
+            foreach (FrameworkElement c in canvas.Children)
             {
                 // This is an exact type test, so the overlay Rectangle is also checked, but it is
                 // skipped because it has no Tag.
@@ -267,7 +267,7 @@ namespace WpfDemo
                     }
                 }
             }
-            for (int i = 0; i < el.Count; i++) hello.Children.Remove(el[i]);
+            for (int i = 0; i < el.Count; i++) canvas.Children.Remove(el[i]);
         }
 
         /// <summary>
@@ -278,7 +278,7 @@ namespace WpfDemo
         {
             //show/animate only balloons with Tag == "dyn-balloon|x" where x is the priority
             List<FrameworkElement> el = new List<FrameworkElement>();
-            foreach (FrameworkElement c in hello.Children)
+            foreach (FrameworkElement c in canvas.Children)
             {
                 if(c.GetType() == typeof(System.Windows.Shapes.Ellipse) || c.GetType() == typeof(System.Windows.Shapes.Rectangle))
                 {
@@ -301,7 +301,7 @@ namespace WpfDemo
         /// </summary>
         private bool hasActiveBalloons()
         {
-            foreach (FrameworkElement c in hello.Children)
+            foreach (FrameworkElement c in canvas.Children)
             {
                 if (c.GetType() == typeof(System.Windows.Shapes.Ellipse) || c.GetType() == typeof(System.Windows.Shapes.Rectangle))
                 {
