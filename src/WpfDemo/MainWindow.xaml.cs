@@ -121,7 +121,7 @@ namespace WpfDemo
         private void SetOverlayColor()
         {
             // set the overlay color:
-            byte b = (byte)Math.Round((double)BackgroundOpacity * 255.0 / 100.0);
+            byte b = (byte)Math.Round(BackgroundOpacity * 255.0 / 100.0);
             Color c = DarkBackground ? Colors.Black : Colors.White;
             overlay.Fill = new SolidColorBrush(Color.FromArgb(b, c.R, c.G, c.B));
         }
@@ -191,11 +191,11 @@ namespace WpfDemo
             double panelLeft = (currentPanel.X * finalWidth) / 100.0;
             double panelTop = (currentPanel.Y * finalHeight) / 100.0;
 
-            double panelWidth, panelHeight;
+            double panelCanvasLeft, panelCanvasTop;
             // The two out values are what CreatePanelBalloons adds to each balloon position as its
             // offset.
-            AnimationUtils.AnimatePanel(out panelWidth, out panelHeight, img, canvas, overlay, ratioX, absWidth, absHeight, panelLeft, panelTop);
-            CreatePanelBalloons(absWidth, absHeight, panelWidth, panelHeight);
+            AnimationUtils.AnimatePanel(out panelCanvasLeft, out panelCanvasTop, img, canvas, overlay, ratioX, absWidth, absHeight, panelLeft, panelTop);
+            CreatePanelBalloons(absWidth, absHeight, panelCanvasLeft, panelCanvasTop);
         }
 
         /// <summary>
