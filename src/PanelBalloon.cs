@@ -33,10 +33,7 @@ public class PanelBalloon
 
         public static RGB FromColor(System.Drawing.Color color)
         {
-            int r = (int)color.R;
-            int g = (int)color.G;
-            int b = (int)color.B;
-            return new RGB(r, g, b);
+            return new RGB(color.R, color.G, color.B);
         }
 
         public override string ToString()
